@@ -5,6 +5,7 @@ using System.Threading;
 using QUALAREL_DL.Models;
 using QUALAREL_DL.Repository;
 using JALVALIN.Controller;
+using JALVALIN.Handler;
 using System.Collections.Generic;
 using QUALAREL_CONF;
 using System.Linq;
