@@ -30,8 +30,9 @@ namespace QUALAREL_CONF
         /// </summary>
         public static string GetCsvExceptionInfo(CsvHelperException ex)
         {
-            var field = (ex as CsvHelper.TypeConversion.TypeConverterException)?.MemberMapData?.Names.FirstOrDefault();
-            var text = (ex as CsvHelper.TypeConversion.TypeConverterException)?.Text;
+            var conversion = ex as CsvHelper.TypeConversion.TypeConverterException;
+            var field = conversion?.MemberMapData?.Names.FirstOrDefault();
+            var text = conversion?.Text;
             return $"Row: {ex.Context?.Parser?.Row}, Field: {field ?? ex.Context?.Reader?.CurrentIndex.ToString()}, Text: {text}, {ex.Message.Split('\n')[0]}";
         }
     }

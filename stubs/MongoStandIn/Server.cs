@@ -191,7 +191,8 @@ namespace MongoStandIn
                 case "insert":
                     return this.Insert(target, command["documents"].AsBsonArray);
                 case "find":
-                    var found = new BsonArray(this.Read(target).Where(x => Matches(x, command.GetValue("filter", new BsonDocument()).AsBsonDocument)));
+                    var filter = command.GetValue("filter", new BsonDocument()).AsBsonDocument;
+                    var found = new BsonArray(this.Read(target).Where(x => Matches(x, filter)));
                     return new BsonDocument("cursor", new BsonDocument { { "firstBatch", found }, { "id", 0L }, { "ns", target } });
                 case "update":
                     return this.Update(target, command["updates"].AsBsonArray);
@@ -289,7 +290,7 @@ namespace MongoStandIn
 
         private static void Apply(BsonDocument document, BsonDocument change)
         {
-            if (change.ElementCount > 0 && change.GetElement(0).Name.StartsWith("$"))
+            if (IsOperator(change))
             {
                 foreach (var op in change)
                 {
