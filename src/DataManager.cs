@@ -25,14 +25,21 @@ namespace JALVALIN.Controller
         #region "KeepDataToCache"
         /// <summary>
         /// Entry point for one data file. It returns true when the file was taken out of the inbox
-        /// and processed, and false when the type is unknown, the move to in-progress failed, or
-        /// CSV parsing threw.
+        /// and processed, and false when the type or option is unknown, the move to in-progress
+        /// failed, or CSV parsing threw.
         /// </summary>
         public bool KeepDataToCache(FileObject obj)
         {
-            // The begin entry is written for every call, even for an unknown FileType that returns
-            // false without touching any file.
+            // The begin entry is written for every call, even for an unknown FileType or option
+            // that returns false without touching any file.
             LogManager.Upload.Instance.Log(obj.FileType, "begin importing : " + obj.FileName, "", "", this.ProcessID);
+
+            // Only the options "full" and "diff" load, matched case-sensitively; any other is
+            // rejected like an unknown FileType, and the file stays in the inbox.
+            if (obj.FileOption != "full" && obj.FileOption != "diff")
+            {
+                return false;
+            }
 
             // Each FileType string maps to exactly one collection, and the match is
             // case-sensitive. Adding a type means adding a case here and a matching Keep method.
@@ -101,9 +108,7 @@ namespace JALVALIN.Controller
                 {
                     //Create Collection
                     LifeClaimRepo repo = new LifeClaimRepo(tableName);
-                    // Only "full" and "diff" are matched, and the match is case-sensitive. Any
-                    // other FileOption loads nothing but still reaches the success log and the
-                    // archive move, with line still 0.
+                    // KeepDataToCache lets only "full" and "diff" reach this switch.
                     switch (obj.FileOption)
                     {
                         case "full":
@@ -121,8 +126,7 @@ namespace JALVALIN.Controller
                             break;
                     }
 
-                    // line holds the row count returned through the out parameter. It is logged as
-                    // text, so a skipped load writes "0" next to "Success".
+                    // line holds the row count returned through the out parameter, logged as text.
                     LogManager.Upload.Instance.Log(obj.FileType, "Upload File Type : " + obj.FileOption + Environment.NewLine + "Table Name : " + tableName, "Success", line.ToString(), ProcessID);
                     // The file is moved to the archive only after the upload log entry is written.
                     // If the move fails, the method still returns true, because the data is

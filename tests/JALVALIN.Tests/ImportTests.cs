@@ -57,14 +57,16 @@ namespace JALVALIN.Tests
         }
 
         [Fact]
-        public void BadCsvAndUnknownTypeAreRejected()
+        public void BadCsvUnknownTypeAndUnknownOptionAreRejected()
         {
             var files = new Dictionary<string, string>
             {
                 ["claim_nonli_diff_20250104.csv"] = "claim_no,pol_no,claim_date,claim_amount\nCN1,AH1,2025-13-45,1",
-                ["unknown_full_20250104.csv"] = "a,b\n1,2"
+                ["unknown_full_20250104.csv"] = "a,b\n1,2",
+                ["policy_ci_FULL_20250104.csv"] = "pol_no,cus_id,plan_name,sum_insured,pol_start_date,pol_end_date\nCI8,C1,ci,1,2025-01-01,2025-12-31"
             };
-            Assert.Equal("Process Result: 0 file(s) completed.2 file(s) rejected.", this.service.Import(files, "fin_20250104.txt"));
+            Assert.Equal("Process Result: 0 file(s) completed.3 file(s) rejected.", this.service.Import(files, "fin_20250104.txt"));
+            Assert.True(File.Exists(this.service.Root + "inbox/policy_ci_FULL_20250104.csv"));
 
             var fault = LogManager.Upload.Instance.GetAll().First(x => x.UploadType == "claim_nonli" && x.UploadStatus == "Fail").UploadResult;
             Assert.Contains("Row: 2, Field: claim_date", fault);
