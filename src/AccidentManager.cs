@@ -90,7 +90,7 @@ namespace JALVALIN.Controller
             code = 400;
             if (!string.IsNullOrEmpty(obj.thaiid))
             {
-                if (!QUALAREL_CONF.Utiltiy.IsValidCheckPersonID(obj.thaiid))
+                if (!QUALAREL_CONF.Utility.IsValidCheckPersonID(obj.thaiid))
                 {
                     code = 433;
                     return false;

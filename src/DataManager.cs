@@ -153,7 +153,7 @@ namespace JALVALIN.Controller
                 // in-progress to the error folder. Any other exception type reaches the caller,
                 // and the file stays in the in-progress folder.
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -203,7 +203,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -253,7 +253,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -302,7 +302,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -351,7 +351,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -400,7 +400,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -450,7 +450,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -503,7 +503,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -553,7 +553,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -603,7 +603,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -653,7 +653,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -703,7 +703,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -754,7 +754,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -804,7 +804,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -854,7 +854,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }
@@ -907,7 +907,7 @@ namespace JALVALIN.Controller
             catch (CsvHelper.CsvHelperException ex)
             {
                 FileManager.MoveFileTo(obj, EnumMoveType.InProgress, EnumMoveType.Error);
-                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utiltiy.GetCsvExceptionInfo(ex), "Fail",
+                LogManager.Upload.Instance.Log(obj.FileType, "Upload Fail Exception => " + Utility.GetCsvExceptionInfo(ex), "Fail",
                     "", this.ProcessID);
                 return false;
             }

@@ -71,7 +71,7 @@ namespace JALVALIN.Tests
         [InlineData("11017002307O8", false)]
         public void ThaiIdCheckDigit(string id, bool valid)
         {
-            Assert.Equal(valid, QUALAREL_CONF.Utiltiy.IsValidCheckPersonID(id));
+            Assert.Equal(valid, QUALAREL_CONF.Utility.IsValidCheckPersonID(id));
         }
     }
 }

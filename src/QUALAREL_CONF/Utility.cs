@@ -3,7 +3,7 @@ using CsvHelper;
 
 namespace QUALAREL_CONF
 {
-    public class Utiltiy
+    public class Utility
     {
         /// <summary>
         /// A Thai person ID has 13 digits; the last is (11 - sum of the first twelve, each times
