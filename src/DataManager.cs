@@ -116,13 +116,13 @@ namespace JALVALIN.Controller
                             // The collection is dropped before the load, so a full file always
                             // replaces the whole collection. If this load throws, the collection
                             // stays empty until a later full file loads.
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
                             // A diff file updates or inserts rows into the existing collection
                             // without dropping it. replaceOneDoc false is passed for every file
                             // type, so all diff loads share the same update mode.
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -178,10 +178,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -228,10 +228,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -277,10 +277,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -326,10 +326,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -375,10 +375,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -425,10 +425,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -478,10 +478,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -528,10 +528,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -578,10 +578,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -628,10 +628,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -678,10 +678,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -729,10 +729,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -779,10 +779,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -829,10 +829,10 @@ namespace JALVALIN.Controller
                     {
                         case "full":
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 
@@ -883,10 +883,10 @@ namespace JALVALIN.Controller
                             // A full customer file drops T_Customer first, so V_Customer_Policy
                             // should be rebuilt after this load.
                             repo.DropCollection();
-                            repo.CreateDataFromFile(obj.FileInpregressPath, true, out line); //Create TrancateData
+                            repo.CreateDataFromFile(obj.FileInProgressPath, true, out line); //Create TrancateData
                             break;
                         case "diff":
-                            repo.CreateDataFromFileToUpdate(obj.FileInpregressPath, replaceOneDoc: false, out line); //Create Orupdate
+                            repo.CreateDataFromFileToUpdate(obj.FileInProgressPath, replaceOneDoc: false, out line); //Create Orupdate
                             break;
                     }
 

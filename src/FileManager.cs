@@ -53,7 +53,7 @@ namespace JALVALIN.Controller
                     FileName = name,
                     FileType = string.Join("_", parts.Take(parts.Length - 2)),
                     FileOption = parts.Length > 1 ? parts[parts.Length - 2] : "",
-                    FileInpregressPath = ConfigReader.Get("CONF:InProgressFolder") + name
+                    FileInProgressPath = ConfigReader.Get("CONF:InProgressFolder") + name
                 };
             }).ToList();
         }

@@ -97,7 +97,7 @@ namespace JALVALIN.Tests
         {
             var files = FileManager.GetFileList(new List<string> { "policy_mv_full_20250101.csv", "claim_nonli_diff_20250101.csv", "customer_full_20250101.csv" });
             Assert.Equal(new[] { "policy_mv/full", "claim_nonli/diff", "customer/full" }, files.Select(x => x.FileType + "/" + x.FileOption));
-            Assert.Equal(this.service.Root + "inprogress/customer_full_20250101.csv", files[2].FileInpregressPath);
+            Assert.Equal(this.service.Root + "inprogress/customer_full_20250101.csv", files[2].FileInProgressPath);
             Assert.Equal(new[] { "fin", "20250101" }, FileManager.GetFileCommand("fin_20250101.txt"));
         }
     }

@@ -35,6 +35,6 @@ namespace QUALAREL_DL.Models
         public string FileName { get; set; }
         public string FileType { get; set; }
         public string FileOption { get; set; }
-        public string FileInpregressPath { get; set; }
+        public string FileInProgressPath { get; set; }
     }
 }
