@@ -18,7 +18,7 @@ namespace JALVALIN.Controller
 
             // Both values are read from configuration here, but they are only held in locals and
             // not kept after the constructor returns.
-            string mogoServer = QUALAREL_CONF.ConfigReader.Get("CONF:MongoServer");
+            string mongoServer = QUALAREL_CONF.ConfigReader.Get("CONF:MongoServer");
             string mongoDb = QUALAREL_CONF.ConfigReader.Get("CONF:MongoDb");
         }
 
