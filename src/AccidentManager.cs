@@ -52,8 +52,8 @@ namespace JALVALIN.Controller
                         // is read in that era; a Buddhist-era year is 543 ahead of the Gregorian
                         // one. The start is pinned to 00:00:00 and the end to 23:59:59, making
                         // both days inclusive.
-                        bool st = DateTime.TryParseExact(obj.occurrencedatestart + " 00:00:00", "dd/MM/yyyy HH:mm:ss", new CultureInfo("th-TH"), System.Globalization.DateTimeStyles.AssumeLocal, out sDate);
-                        bool et = DateTime.TryParseExact(obj.occurrencedateend + " 23:59:59", "dd/MM/yyyy HH:mm:ss", new CultureInfo("th-TH"), System.Globalization.DateTimeStyles.AssumeLocal, out eDate);
+                        bool st = DateTime.TryParseExact(obj.occurrencedatestart + " 00:00:00", "dd/MM/yyyy HH:mm:ss", new CultureInfo("th-TH"), DateTimeStyles.AssumeLocal, out sDate);
+                        bool et = DateTime.TryParseExact(obj.occurrencedateend + " 23:59:59", "dd/MM/yyyy HH:mm:ss", new CultureInfo("th-TH"), DateTimeStyles.AssumeLocal, out eDate);
 
                         // Claims are attached only when both dates parse; if either is missing or
                         // malformed the policies are still returned, just without claims.

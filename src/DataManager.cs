@@ -18,8 +18,8 @@ namespace JALVALIN.Controller
 
             // Both values are read from configuration here, but they are only held in locals and
             // not kept after the constructor returns.
-            string mongoServer = QUALAREL_CONF.ConfigReader.Get("CONF:MongoServer");
-            string mongoDb = QUALAREL_CONF.ConfigReader.Get("CONF:MongoDb");
+            string mongoServer = ConfigReader.Get("CONF:MongoServer");
+            string mongoDb = ConfigReader.Get("CONF:MongoDb");
         }
 
         #region "KeepDataToCache"
@@ -921,9 +921,9 @@ namespace JALVALIN.Controller
         /// </summary>
         public bool KeepCommand(string fileCmdName)
         {
-            string TriggerFolder = QUALAREL_CONF.ConfigReader.Get("CONF:TriggerFolder");
-            string CompletedFolder = QUALAREL_CONF.ConfigReader.Get("CONF:CompletedFolder");
-            string ErrorFolder = QUALAREL_CONF.ConfigReader.Get("CONF:ErrorFolder");
+            string TriggerFolder = ConfigReader.Get("CONF:TriggerFolder");
+            string CompletedFolder = ConfigReader.Get("CONF:CompletedFolder");
+            string ErrorFolder = ConfigReader.Get("CONF:ErrorFolder");
 
             try
             {
@@ -995,9 +995,9 @@ namespace JALVALIN.Controller
         /// </summary>
         public static bool KeepStaticCommand(string fileCmdName, string ProcessID)
         {
-            string TriggerFolder = QUALAREL_CONF.ConfigReader.Get("CONF:TriggerFolder");
-            string CompletedFolder = QUALAREL_CONF.ConfigReader.Get("CONF:CompletedFolder");
-            string ErrorFolder = QUALAREL_CONF.ConfigReader.Get("CONF:ErrorFolder");
+            string TriggerFolder = ConfigReader.Get("CONF:TriggerFolder");
+            string CompletedFolder = ConfigReader.Get("CONF:CompletedFolder");
+            string ErrorFolder = ConfigReader.Get("CONF:ErrorFolder");
 
             try
             {

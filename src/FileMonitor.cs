@@ -60,7 +60,7 @@ namespace JALVALIN.Controller
         private static async void OnFileReady(object sender, FileChangeEventArgs e)
         {
 
-            System.Collections.Generic.List<string> lstFileInCmd = new System.Collections.Generic.List<string>(); ;
+            List<string> lstFileInCmd = new List<string>();
             string fullName, dateCommand, guid;
             if (ValidationManager.ValidateCheckFileCommit(out dateCommand, out fullName, out guid))
             {
